@@ -1,6 +1,5 @@
 using System;
 using FistVR;
-using UnityEngine;
 
 /// <summary>Plays one handling sequence through both components and prints what can be seen after each step.</summary>
 public static class Program
