@@ -393,11 +393,11 @@ public class LeverActionRifleHelper : MonoBehaviour
         float t = (m_firearm.m_curLeverRot - m_firearm.LeverAngleRange.y) / range;
 
         // 1. Forward Snap Threshold
-        if (t >= ForwardSnapThreshold)
+        if (t >= ForwardSnapThreshold && !m_firearm.m_isActionMovingForward)
         {
             m_firearm.m_tarLeverRot = m_firearm.LeverAngleRange.x;
             // Haptic buzz fires once per crossing and resets when t falls back below the
-            // threshold.
+            // threshold or the action moves forward.
             if (!m_hasBuzzedForward)
             {
                 m_hasBuzzedForward = true;

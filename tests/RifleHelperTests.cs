@@ -110,6 +110,8 @@ public class RifleHelperTests : HostTests
         Assert.Equal(2, Printed("buzz: Buzz_OnHoverInteractive"));
 
         Host.Firearm.m_isActionMovingForward = true;
+        Host.MoveLever(-55.0f);
+        Assert.Equal(-55.0f, Host.Firearm.m_tarLeverRot);
         Host.MoveLever(-30.0f);
         Assert.Equal(-30.0f, Host.Firearm.m_tarLeverRot);
         Host.MoveLever(-6.0f);
