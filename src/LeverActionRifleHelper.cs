@@ -259,7 +259,7 @@ public class LeverActionRifleHelper : MonoBehaviour
                 m_stickHoldTime += Time.deltaTime;
                 // Spin is cancelled every frame of the hold so the downward press does not also
                 // spin the lever.
-                m_firearm.m_isSpinning = false; // Prevent lever spin during hold
+                m_firearm.m_isSpinning = false;
 
                 if (m_stickHoldTime > 0.35f && !m_hasHandledHold)
                 {
